@@ -26,7 +26,13 @@ public class AntiCheatTests
     private static Player Join(string name, string host = "host")
     {
         Player.m_players.Add(new Player { name = name });
-        ZNet.instance.OnNewConnection(new ZNetPeer { m_uid = Player.m_players.Count, m_playerName = name, m_refPos = new Vector3(1, 2, 3), m_rpc = new ZRpc { m_socket = new ZSocket { m_hostName = host } } });
+        ZNet.instance.OnNewConnection(new ZNetPeer
+        {
+            m_uid = Player.m_players.Count,
+            m_playerName = name,
+            m_refPos = new Vector3(1, 2, 3),
+            m_rpc = new ZRpc { m_socket = new ZSocket { m_hostName = host } }
+        });
         return Player.m_players.Last();
     }
 
