@@ -12,7 +12,7 @@ var names = new[] { "alice", "bob", "carol", "dave", "erin", "frank", "admin" };
 foreach (var name in names)
 {
     var uid = Player.m_players.Count + 1;
-    Player.m_players.Add(new Player { name = name });
+    Player.m_players.Add(new Player { name = "Player(Clone)", m_playerName = name });
     ZNet.instance.OnNewConnection(new ZNetPeer
     {
         m_uid = uid,
@@ -21,7 +21,7 @@ foreach (var name in names)
         m_rpc = new ZRpc { m_socket = new ZSocket { m_hostName = name + "-host" } }
     });
 }
-Player Get(string name) => Player.m_players.Find(player => player.name == name);
+Player Get(string name) => Player.m_players.Find(player => player.GetPlayerName() == name);
 ZNetPeer Peer(string name) => ZNet.instance.GetPeerByPlayerName(name);
 
 var boar = new Character { name = "boar", m_health = 100 };

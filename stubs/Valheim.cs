@@ -15,6 +15,9 @@ public class Player : Character
     public bool m_debugFly;
     public bool m_noPlacementCost;
     public bool m_godMode;
+    public string m_playerName;
+
+    public string GetPlayerName() => m_playerName;
 }
 
 public class HitData

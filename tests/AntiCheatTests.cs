@@ -25,7 +25,7 @@ public class AntiCheatTests
 
     private static Player Join(string name, string host = "host")
     {
-        Player.m_players.Add(new Player { name = name });
+        Player.m_players.Add(new Player { name = "Player(Clone)", m_playerName = name });
         ZNet.instance.OnNewConnection(new ZNetPeer
         {
             m_uid = Player.m_players.Count,
@@ -65,6 +65,7 @@ public class AntiCheatTests
         Assert.Equal(90, Hit(1, 10));
         Assert.Equal(100, Hit(1, 1000));
         Assert.Equal(-900, Hit(2, 1000));
+        Assert.Equal(100, Hit(0, 1000));
         Load("{'player_settings':{'anti_damage_boost':false}}");
         Assert.Equal(-900, Hit(1, 1000));
     }

@@ -14,7 +14,7 @@ namespace ValheimAntiCheat.Patches
             {
                 var peer = ZNet.instance.GetPeer(sender);
 
-                if (AntiCheat.config.admins_bypass && ZNet.instance.m_adminList.Contains(peer.m_rpc.GetSocket().GetHostName()))
+                if (AntiCheat.config.admins_bypass && peer != null && ZNet.instance.m_adminList.Contains(peer.m_rpc.GetSocket().GetHostName()))
                 {
                     return true;
                 }
@@ -52,7 +52,7 @@ namespace ValheimAntiCheat.Patches
                 {
                     foreach (var player in Player.m_players)
                     {
-                        var peer = ZNet.instance.GetPeerByPlayerName(player.name);
+                        var peer = ZNet.instance.GetPeerByPlayerName(player.GetPlayerName());
 
                         if(player.m_debugFly || (player.m_noPlacementCost && AntiCheat.config.player_settings.anti_debug_mode))
                         {
