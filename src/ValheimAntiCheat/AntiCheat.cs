@@ -6,7 +6,6 @@ using System.IO;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using UnityEngine;
-using ValheimAntiCheat.Configuration;
 
 namespace ValheimAntiCheat
 {

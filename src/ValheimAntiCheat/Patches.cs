@@ -1,6 +1,4 @@
 using HarmonyLib;
-using BepInEx;
-using Newtonsoft.Json;
 using UnityEngine;
 
 namespace ValheimAntiCheat.Patches
