@@ -42,7 +42,7 @@ namespace ValheimAntiCheat
             posMap = new Dictionary<ZNetPeer, Vector3>();
             toKick = new List<ZNetPeer>();
 
-            AntiCheat.harmony = new Harmony(AntiCheat.pluginGUID);
+            harmony = new Harmony(pluginGUID);
             harmony.PatchAll(Assembly.GetExecutingAssembly());
         }
     }
